@@ -17,7 +17,6 @@ using Gigabyte.ComputerSystemHardware.BIOS.EasyFunctions;
 using Gigabyte.EasyTune.Common;
 using PlatformPowerMgmt.Themes;
 using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 
 namespace PlatformPowerMgmt
 {
@@ -624,6 +623,7 @@ namespace PlatformPowerMgmt
                 {
                     this.m_themeManager = new GuiSkinInfo();
                     this.m_themeManager.GuiAccentColorChanged += HandleAccentColorChanged;
+                    this.m_themeManager.GuiAppThemeChanged += HandleGuiAppThemeChanged;
                 }
 
                 this.m_themeManager.GetColor(out pAccentColor);
