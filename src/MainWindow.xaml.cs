@@ -124,6 +124,7 @@ namespace PlatformPowerMgmt
             catch (Exception ex)
             {
                 DebugConsole.WriteLine(ex, EventLogEntryType.Error);
+                this.mainGrid.IsEnabled = false;
             }
         }
         #endregion
