@@ -767,8 +767,7 @@ namespace PlatformPowerMgmt
         }
         private void HandleAccentColorChanged(object sender, GuiAccentColorChangedEventArgs e)
         {
-            GuiAccentColors newAccentColor = GuiAccentColors.Blue;
-            newAccentColor = e.AccentColor;
+            GuiAccentColors newAccentColor = e.AccentColor;
 
             Application.Current.Dispatcher.BeginInvoke(
                 System.Windows.Threading.DispatcherPriority.Normal,
@@ -793,8 +792,7 @@ namespace PlatformPowerMgmt
         }
         private void HandleGuiAppThemeChanged(object sender, GuiAppThemeChangedEventArgs e)
         {
-            AppThemeTypes newAppTheme = AppThemeTypes.Light;
-            newAppTheme = e.AppTheme;
+            AppThemeTypes newAppTheme = e.AppTheme;
 
             Application.Current.Dispatcher.BeginInvoke(
                 System.Windows.Threading.DispatcherPriority.Normal,
