@@ -503,7 +503,7 @@ namespace PlatformPowerMgmt
         }
         private void RetrieveDeviceDescriptionTitle(byte applicationId, out string pVal)
         {
-            this.m_easySetupMgr.GetTitle((UInt16)applicationId, out pVal);
+            this.m_easySetupMgr.GetTitle(applicationId, out pVal);
         }
         private void RetrievePPMData(out TuningConfigData pTunningConfigData)
         {
